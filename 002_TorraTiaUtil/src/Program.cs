@@ -7,6 +7,8 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using PrivoRio;
 
+[assembly: Guid("21018893-521c-448a-957b-766d7290d07d")]
+
 namespace TorraTiaUtil
 {
     class Program
@@ -78,7 +80,7 @@ namespace TorraTiaUtil
                     XmlNodeList vysledek = Titulky.VysledekXML(k);
 
 
-                    if (vysledek.Count > 0 && int.TryParse(vysledek[0].SelectSingleNode("MainId").InnerText, out MainId))
+                    if (vysledek != null && vysledek.Count > 0 && int.TryParse(vysledek[0].SelectSingleNode("MainId").InnerText, out MainId))
                     {
                         var subText = Titulky.getTitulky(MainId, k.getLogin(), Sifrovani.CalculateMD5Hash(Sifrovani.Decrypt(s) + k.getHeslo()));
                         if (subText.Length < 100)
