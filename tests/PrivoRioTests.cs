@@ -98,5 +98,53 @@ namespace PrivoRio.Tests
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Sifrovani.CalculateMD5Hash("abc"));
             Assert.Equal("Film_Name.srt", Titulky.GetSafeFileName("Film/Name.srt"));
         }
+
+        // Následující testy volají server filmsubs, zde jeho náhradu stubs/filmsubs (viz README).
+
+        [Fact]
+        public void KontrolaVerze()
+        {
+            Globalni.PosledniVerze = 0;
+            new Konfigurace();
+            Assert.Equal(Globalni.VERZE, Globalni.PosledniVerze);
+        }
+
+        [Fact]
+        public void KontrolaPrihlaseni()
+        {
+            Assert.Equal(2, Prihlaseni.CheckLogin("novak", "heslo123"));
+            Assert.Equal(10, Prihlaseni.CheckLogin("novak", "spatne"));
+        }
+
+        [Fact]
+        public void HledaniTitulku()
+        {
+            var k = new Konfigurace();
+            Globalni.isLegal = true;
+            Globalni.PosledniVerze = 0;
+            Globalni.FilmNazev = "Film.Name.2010";
+            Assert.Equal("1001", Titulky.VysledekXML(k)[0].SelectSingleNode("MainId").InnerText);
+            Globalni.FilmNazev = "Nic.Takoveho.1999";
+            Assert.Equal(0, Titulky.VysledekXML(k).Count);
+        }
+
+        [Fact]
+        public void DotazNaNovouVerzi()
+        {
+            var k = new Konfigurace();
+            Globalni.isLegal = true;
+            Globalni.PosledniVerze = Globalni.VERZE + 0.5;
+            Globalni.FilmNazev = "Jiny.Film.2012";
+            System.Xml.XmlNodeList r;
+            Assert.Equal("Upozornění na novou verzi", Odpovez(DialogResult.No, () => Titulky.VysledekXML(k), out r));
+            Assert.Equal("1002", r[0].SelectSingleNode("MainId").InnerText);
+        }
+
+        [Fact]
+        public void StazeniTitulku()
+        {
+            Assert.Contains("Příliš žluťoučký kůň úpěl ďábelské ódy.", Titulky.getTitulky(1001, "", Sifrovani.CalculateMD5Hash("")));
+            Assert.Equal("", Titulky.getTitulky(0, "", ""));
+        }
     }
 }
