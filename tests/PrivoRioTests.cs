@@ -23,9 +23,12 @@ namespace PrivoRio.Tests
             {
                 while (!Volatile.Read(ref konec))
                 {
-                    foreach (Form f in Application.OpenForms)
-                        if (f.IsHandleCreated && f.Visible)
-                            f.BeginInvoke((Action)(() => { titulek = f.Text; f.DialogResult = odpoved; }));
+                    var f = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+                    if (f != null && f.IsHandleCreated && f.Visible)
+                    {
+                        f.BeginInvoke((Action)(() => { titulek = f.Text; f.DialogResult = odpoved; }));
+                        return;
+                    }
                     Thread.Sleep(100);
                 }
             });
