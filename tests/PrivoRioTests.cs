@@ -66,6 +66,8 @@ namespace PrivoRio.Tests
             Registry.ClassesRoot.CreateSubKey(@".tstavi\shell\open\command").SetValue("", "\"/opt/Titulky.exe\" \"%1\"");
             Assert.Equal("/usr/bin/mpv", Titulky.getDefaultPlayerPath(".tstmkv"));
             Assert.Equal("", Titulky.getDefaultPlayerPath(".tstavi"));
+            Registry.ClassesRoot.CreateSubKey(@".tstbez\shell\open\command");
+            Assert.Equal("", Titulky.getDefaultPlayerPath(".tstbez"));
         }
 
         [Fact]
@@ -75,9 +77,9 @@ namespace PrivoRio.Tests
             Assert.Equal("Chyba stažení titulků", Odpovez(DialogResult.Yes, () => Titulky.DisplayError(Globalni.ERR_NOVETITULKY), out r));
             Assert.Equal(DialogResult.Yes, r);
             Assert.NotNull(Odpovez(DialogResult.Retry, () => Titulky.DisplayError(Globalni.ERR_LIMITSTAZENIIP), out r));
-            Assert.Equal(DialogResult.Cancel, r);
+            Assert.Equal(DialogResult.Retry, r);
             Assert.NotNull(Odpovez(DialogResult.Retry, () => Titulky.DisplayError("77"), out r));
-            Assert.Equal(DialogResult.Cancel, r);
+            Assert.Equal(DialogResult.Retry, r);
         }
 
         [Fact]

@@ -218,11 +218,11 @@ namespace PrivoRio
                 pRegKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + typ + @"\UserChoice", false);
                 if (pRegKey != null)
                 {
-                    key = pRegKey.GetValue("Progid").ToString();
+                    key = pRegKey.GetValue("Progid")?.ToString();
                     pRegKey = Registry.ClassesRoot.OpenSubKey(key + @"\shell\open\command", false);
                     if (pRegKey != null)
                     {
-                        key = pRegKey.GetValue("").ToString();
+                        key = pRegKey.GetValue("")?.ToString();
                     }
                 }
                 else
@@ -230,7 +230,7 @@ namespace PrivoRio
                     pRegKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\" + typ + @"\shell\open\command", false);
                     if (pRegKey != null)
                     {
-                        key = pRegKey.GetValue("").ToString();
+                        key = pRegKey.GetValue("")?.ToString();
                     }
                 }
             }
@@ -239,7 +239,7 @@ namespace PrivoRio
                 pRegKey = Registry.ClassesRoot.OpenSubKey(typ + @"\shell\open\command", false);
                 if (pRegKey != null)
                 {
-                    key = pRegKey.GetValue("").ToString();
+                    key = pRegKey.GetValue("")?.ToString();
                 }
             }
 
@@ -346,7 +346,7 @@ namespace PrivoRio
                     vysledek = MessageBox.Show("Požadované titulky jsou nově uloženy. V tomto případě je nutné vaše přihlášení, aby bylo možné stažení titulků zapsat k vašemu účtu." + System.Environment.NewLine + "Chcete se přihlásit nyní?", popis, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     break;
                 case Globalni.ERR_LIMITSTAZENIIP:
-                    MessageBox.Show("Byl dosažen limit stažených titulků pro tuto hodinu. Limity pro standardní účty nebo pro nepřihlášené uživatele se vyhodnocují dle IP adresy, která může být pochopitelně i sdílená s více uživateli. V případě prémiových účtů je limit vyšší a je vyhrazen pouze pro váš účet.", popis, MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
+                    vysledek = MessageBox.Show("Byl dosažen limit stažených titulků pro tuto hodinu. Limity pro standardní účty nebo pro nepřihlášené uživatele se vyhodnocují dle IP adresy, která může být pochopitelně i sdílená s více uživateli. V případě prémiových účtů je limit vyšší a je vyhrazen pouze pro váš účet.", popis, MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
                     break;
                 case Globalni.ERR_LIMITSTAZENIUCET:
                     vysledek = MessageBox.Show("Byl dosažen limit stažených titulků pro tuto hodinu. Vyčkejte prosím a stažení pak opakujte. Můžete také navštívit přímo stránky www.filmsubs.example, kde jsou limity nastaveny odlišně." + System.Environment.NewLine + "Chcete otevřít stránku s titulky?", popis, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
@@ -355,7 +355,7 @@ namespace PrivoRio
                     vysledek = MessageBox.Show("Požadované titulky bohužel není možné stáhnout z důvodu kolize autorských práv. Na stránkách www.filmsubs.example jsou uvedeny detailnější informace." + System.Environment.NewLine + "Chcete otevřít stránku s detaily titulků?", popis, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
                     break;
                 default:
-                    MessageBox.Show("Vznikla chyba při stahování titulků." + System.Environment.NewLine + chyba, popis, MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
+                    vysledek = MessageBox.Show("Vznikla chyba při stahování titulků." + System.Environment.NewLine + chyba, popis, MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
                     break;
             }
             return vysledek;

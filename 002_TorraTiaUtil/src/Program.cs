@@ -91,17 +91,17 @@ namespace TorraTiaUtil
                         {
                             var fileName = Titulky.GetSafeFileName(sNazev, '_') + ".srt";
 
-                            using (StreamWriter sw = new StreamWriter(Path.Combine(inputName ?? "", fileName), false, Encoding.GetEncoding("windows-1250")))
+                            try
                             {
-                                try
+                                using (StreamWriter sw = new StreamWriter(Path.Combine(inputName ?? "", fileName), false, Encoding.GetEncoding("windows-1250")))
                                 {
                                     sw.Write(subText);
                                     sw.Close();
                                 }
-                                catch (Exception)
-                                {
-                                    AddError("Chyba při ukládání titulků " + MainId.ToString() + ".");
-                                }
+                            }
+                            catch (Exception)
+                            {
+                                AddError("Chyba při ukládání titulků " + MainId.ToString() + ".");
                             }
                         }
 
