@@ -29,7 +29,7 @@ namespace TorraTiaUtil
             string sNazev = "";
             int MainId = 0;
             string s = "ENCRYPTED_SECRET_PLACEHOLDER";
-            var inputName = "";
+            var sAdresar = "";
             string sPouzePripona = ".mkv";
             var sPrehravacAVI = "";
             var sPrehravacMKV = "";
@@ -40,7 +40,7 @@ namespace TorraTiaUtil
                 try { sMode = args[1]; } catch (Exception) { sMode = ""; }
                 try
                 {
-                    inputName = Path.GetDirectoryName(sFilePath);
+                    sAdresar = Path.GetDirectoryName(sFilePath);
                     sNazev = Path.GetFileNameWithoutExtension(sFilePath);
                     sPouzePripona = Path.GetExtension(sFilePath);
                     Console.WriteLine("Hledá se: " + sNazev);
@@ -93,7 +93,7 @@ namespace TorraTiaUtil
 
                             try
                             {
-                                using (StreamWriter sw = new StreamWriter(Path.Combine(inputName ?? "", fileName), false, Encoding.GetEncoding("windows-1250")))
+                                using (StreamWriter sw = new StreamWriter(Path.Combine(sAdresar ?? "", fileName), false, Encoding.GetEncoding("windows-1250")))
                                 {
                                     sw.Write(subText);
                                     sw.Close();
@@ -171,16 +171,16 @@ namespace TorraTiaUtil
 
             switch(chyba)
             {
-                case ("30"):
+                case Globalni.ERR_NOVETITULKY:
                 strChyba="Požadované titulky jsou nově uloženy. V tomto případě je nutné vaše přihlášení, aby bylo možné stažení titulků zapsat k vašemu účtu.";
                 break;
-                case ("40"):
+                case Globalni.ERR_LIMITSTAZENIIP:
                 strChyba="Byl dosažen limit stažených titulků pro tuto hodinu. Limity pro standardní účty nebo pro nepřihlášené uživatele se vyhodnocují dle IP adresy, která může být pochopitelně i sdílená s více uživateli. V případě prémiových účtů je limit vyšší a je vyhrazen pouze pro váš účet.";
                 break;
-                case ("50"):
+                case Globalni.ERR_LIMITSTAZENIUCET:
                 strChyba="Byl dosažen limit stažených titulků pro tuto hodinu. Vyčkejte prosím a stažení pak opakujte. Můžete také navštívit přímo stránky www.titulky.com/titulky-" + MainId.ToString() + ".htm, kde jsou limity nastaveny odlišně.";
                     break;
-                case ("60"):
+                case Globalni.ERR_ABUSE:
                 strChyba="Požadované titulky bohužel není možné stáhnout z důvodu kolize autorských práv. Na stránkách www.titulky.com/titulky-" + MainId.ToString() + ".htm jsou uvedeny detailnější informace.";
                     break;
                 default:
