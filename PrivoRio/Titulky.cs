@@ -88,11 +88,10 @@ namespace PrivoRio
             try
             {
                 verze = wc.DownloadString("http://www.filmsubs.example/program/current.ver");      // string obsahujici verzi, pripadne vice prvku oddeleno strednikem
-                string[] vstring = verze.Split(new string[] { ";" }, System.StringSplitOptions.None);
-                string vstr = vstring[0];
+                string vstr = verze.Split(new string[] { ";" }, System.StringSplitOptions.None)[0];
                 Globalni.PosledniVerze = Double.Parse(vstr.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return 0.0;
             }
@@ -119,7 +118,7 @@ namespace PrivoRio
                 string result = r.ReadToEnd();
                 if (!string.IsNullOrWhiteSpace(result))
                 {
-                    int.TryParse(result.ToString(), out originalResult);
+                    int.TryParse(result, out originalResult);
                 }
             }
             return originalResult;
@@ -245,8 +244,7 @@ namespace PrivoRio
 
             if (!string.IsNullOrEmpty(key) && key.IndexOf("Titulky") == -1)
             {
-                Match match;
-                match = Regex.Match(key, "\"([^\"]*)");
+                Match match = Regex.Match(key, "\"([^\"]*)");
 
                 if (match.Success)
                 {
@@ -296,7 +294,7 @@ namespace PrivoRio
                 requestUri += "&o4=" + AktualniKonfigurace.getPriorita4();                   // nasledne od Premium clenu
                 requestUri += "&o5=" + AktualniKonfigurace.getPriorita5();                   // nasledne podle stahovanosti
                 requestUri += "&V=" + Globalni.FilmVelikost;
-                requestUri += "&J=" + System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToString();
+                requestUri += "&J=" + System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
                 requestUri += "&login=" + Uri.EscapeDataString(AktualniKonfigurace.getLogin());
 
                 XmlReaderSettings settings = new XmlReaderSettings();
@@ -308,7 +306,7 @@ namespace PrivoRio
                 XmlNode node = xmlDocument.DocumentElement;
                 return node.SelectNodes("//Hledani/Titulky");
             }
-            catch (SystemException ex)
+            catch (SystemException)
             {
                 return null;
             }
@@ -367,7 +365,7 @@ namespace PrivoRio
     {
         private string Login = Globalni.Login;            // uzivatelske jmeno
         private string Heslo = Globalni.Heslo;            // uzivatelske heslo
-        private string Settin = string.Empty;
+        private string Settings = string.Empty;
         // Statistika
         private int Priorita1 = Globalni.Priorita1;                  // nejprve od konkretniho clena - DB ID
         private int Priorita2 = Globalni.Priorita2;                  // nasledne z vlastnich, ktere stahoval (oblibene)
@@ -394,7 +392,7 @@ namespace PrivoRio
             if (Globalni.isLegal == false)
                 return false;
             RegistryKey pRegKey = Registry.CurrentUser.CreateSubKey(Globalni.RegistryCesta);
-            Settin = Login + Globalni.DELI + Heslo +
+            Settings = Login + Globalni.DELI + Heslo +
                     Globalni.DELI + Priorita1.ToString() +
                 Globalni.DELI + Priorita2.ToString() +
                 Globalni.DELI + Priorita3.ToString() +
@@ -402,7 +400,7 @@ namespace PrivoRio
                 Globalni.DELI + Priorita5.ToString() +
                 Globalni.DELI + PrehravacAVI +
                 Globalni.DELI + PrehravacMKV;
-            pRegKey.SetValue("Settings", Settin.Crypt());
+            pRegKey.SetValue("Settings", Settings.Crypt());
 
             return true;
         }
@@ -450,10 +448,9 @@ namespace PrivoRio
                 RegistryKey pRegKey = Registry.CurrentUser.OpenSubKey(Globalni.RegistryCesta);
                 if (pRegKey != null)
                 {
-                    Settin = (string)pRegKey.GetValue("Settings");
-                    Settin = Settin.Decrypt();
-                    string[] nastaveni = new string[10];
-                    nastaveni = Settin.Split(Globalni.DELI);
+                    Settings = (string)pRegKey.GetValue("Settings");
+                    Settings = Settings.Decrypt();
+                    string[] nastaveni = Settings.Split(Globalni.DELI);
                     if (nastaveni.Length > 1)
                     {
                         Login = nastaveni[0];
@@ -469,7 +466,7 @@ namespace PrivoRio
                     return true;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // není nastaveno nebo je problém
             }
